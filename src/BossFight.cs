@@ -321,7 +321,7 @@ public class BossFight : MonoBehaviour, AudioProcessor.AudioCallbacks
             // Recomputes the same score that the results screen shows.
             float speedBonus = 210f/timeElapsed;
             double bla = startScore * multiplier * speedBonus;
-            SteamUserStats.GetStat("HIGHSCORE",ref score);
+            SteamUserStats.GetStat("HIGHSCORE",out score);
             // HIGHSCORE is only ever raised. ACCSCORE below adds up every win.
             if(bla > score)
             {
@@ -331,7 +331,7 @@ public class BossFight : MonoBehaviour, AudioProcessor.AudioCallbacks
 
             //Accumulative Get
             score = 0;
-            SteamUserStats.GetStat("ACCSCORE",ref score);
+            SteamUserStats.GetStat("ACCSCORE",out score);
             score += (float)bla;
             SteamUserStats.SetStat("ACCSCORE", score);
             SteamUserStats.StoreStats();

@@ -1,0 +1,65 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// The chosen song folders, one button each; a click removes that folder.
+/// </summary>
+public class DirectoryList : MonoBehaviour
+{
+    public ControllerCursorMove aboveList;
+    public ControllerCursorMove belowList;
+    public ControllerCursorMove leftList;
+    public ControllerCursorMove rightList;
+
+    public Transform content;
+    public GameObject directoryButton;
+
+    List<GameObject> entries = new List<GameObject>();
+
+    void OnEnable()
+    {
+        Refresh();
+    }
+
+    public void Refresh()
+    {
+        for (int i = 0; i < entries.Count; i++)
+        {
+            Destroy(entries[i]);
+        }
+        entries = new List<GameObject>();
+
+        List<string> directories = InfoController.instance.directories;
+        for (int i = 0; i < directories.Count; i++)
+        {
+            string dir = directories[i];
+            GameObject o = Instantiate(directoryButton, content);
+            o.GetComponentInChildren<Text>().text = dir;
+            o.GetComponent<Button>().onClick.AddListener(() => Remove(dir));
+            entries.Add(o);
+        }
+
+        for (int i = 0; i < entries.Count; i++)
+        {
+            ControllerCursorMove move = entries[i].GetComponent<ControllerCursorMove>();
+            move.up = i > 0 ? entries[i - 1].GetComponent<RectTransform>() : aboveList.GetComponent<RectTransform>();
+            move.down = i < entries.Count - 1 ? entries[i + 1].GetComponent<RectTransform>() : belowList.GetComponent<RectTransform>();
+            move.left = leftList.GetComponent<RectTransform>();
+            move.right = rightList.GetComponent<RectTransform>();
+        }
+        if (entries.Count > 0)
+        {
+            aboveList.down = entries[0].GetComponent<RectTransform>();
+            belowList.up = entries[entries.Count - 1].GetComponent<RectTransform>();
+        }
+    }
+
+    public void Remove(string dir)
+    {
+        InfoController.instance.directories.Remove(dir);
+        InfoController.instance.UpdatePrefValues();
+        Refresh();
+        SFXController.instance.PlayButtonSFX();
+    }
+}

@@ -1,0 +1,113 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Browses the folders of this computer from a few quick-access places and adds the shown folder
+/// to the song folders.
+/// </summary>
+public class DirectoryMenu : MonoBehaviour
+{
+    // The quick-access buttons, in the order of the places they open.
+    public ControllerCursorMove[] quickAccess;
+    public ControllerCursorMove aboveList;
+    public ControllerCursorMove belowList;
+
+    public Text currentPath;
+    public Transform content;
+    public GameObject folderButton;
+    public DirectoryList directoryList;
+
+    string current;
+    List<GameObject> folders = new List<GameObject>();
+
+    void OnEnable()
+    {
+        OpenQuickAccess(0);
+    }
+
+    /// <summary>
+    /// The places are the game's Songs folder, the home folder and the music folder.
+    /// </summary>
+    public void OpenQuickAccess(int place)
+    {
+        string[] places = {
+            Application.dataPath + "/Songs/",
+            System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile),
+            System.Environment.GetFolderPath(System.Environment.SpecialFolder.MyMusic)
+        };
+        Open(places[place]);
+    }
+
+    /// <summary>
+    /// Shows the folder: its path, then one button for each folder in it.
+    /// </summary>
+    public void Open(string folder)
+    {
+        if (!Directory.Exists(folder))
+        {
+            return;
+        }
+        current = folder;
+        currentPath.text = folder;
+        for (int i = 0; i < folders.Count; i++)
+        {
+            Destroy(folders[i]);
+        }
+        folders = new List<GameObject>();
+
+        string[] subFolders = Directory.GetDirectories(folder);
+        System.Array.Sort(subFolders);
+        for (int i = 0; i < subFolders.Length; i++)
+        {
+            string sub = subFolders[i];
+            GameObject o = Instantiate(folderButton, content);
+            o.GetComponentInChildren<Text>().text = Path.GetFileName(sub);
+            o.GetComponent<Button>().onClick.AddListener(() => Open(sub));
+            folders.Add(o);
+        }
+
+        // The folders are linked top to bottom, between the controls above and below the list;
+        // sideways they lead to the first quick-access place.
+        for (int i = 0; i < folders.Count; i++)
+        {
+            ControllerCursorMove move = folders[i].GetComponent<ControllerCursorMove>();
+            move.up = i > 0 ? folders[i - 1].GetComponent<RectTransform>() : aboveList.GetComponent<RectTransform>();
+            move.down = i < folders.Count - 1 ? folders[i + 1].GetComponent<RectTransform>() : belowList.GetComponent<RectTransform>();
+            move.left = quickAccess[0].GetComponent<RectTransform>();
+            move.right = quickAccess[0].GetComponent<RectTransform>();
+        }
+        if (folders.Count > 0)
+        {
+            aboveList.down = folders[0].GetComponent<RectTransform>();
+            belowList.up = folders[folders.Count - 1].GetComponent<RectTransform>();
+        }
+    }
+
+    //Call in onClick of the up button
+    public void Up()
+    {
+        DirectoryInfo parent = Directory.GetParent(current.TrimEnd('/', '\\'));
+        if (parent != null)
+        {
+            Open(parent.FullName);
+        }
+        SFXController.instance.PlayButtonSFX();
+    }
+
+    //Call in onClick of the add button
+    public void AddCurrent()
+    {
+        if (!InfoController.instance.directories.Contains(current))
+        {
+            InfoController.instance.directories.Add(current);
+            InfoController.instance.UpdatePrefValues();
+        }
+        if (directoryList)
+        {
+            directoryList.Refresh();
+        }
+        SFXController.instance.PlayButtonSFX();
+    }
+}
