@@ -37,10 +37,12 @@ namespace Example
 
         public static void Execute(string line, TextWriter output)
         {
-            string[] p = line.Trim().Split((char[])null, 3, StringSplitOptions.RemoveEmptyEntries);
+            string[] p = line.Trim().Split((char[])null, 2, StringSplitOptions.RemoveEmptyEntries);
             if (p.Length == 0 || p[0].StartsWith("#")) return;
-            string arg = p.Length > 1 ? p[1] : "";
-            string value = p.Length > 2 ? p[2] : "";
+            // The rest of the line is the name; for axis and set, its last word is the value.
+            string arg = p.Length > 1 ? p[1] : "", value = "";
+            int last = arg.LastIndexOf(' ');
+            if ((p[0] == "axis" || p[0] == "set") && last > 0) { value = arg.Substring(last + 1); arg = arg.Substring(0, last); }
             switch (p[0])
             {
                 case "wait": Engine.Run(Number(arg), FrameTime); break;

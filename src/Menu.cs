@@ -19,7 +19,7 @@ public class Menu : MonoBehaviour
             SwitchMenus(ref mainMenu, ref startingUI);
             if (InfoController.instance.goToPlay)
             {
-                SwitchMenus(ref buttons, ref playMenu);
+                SwitchMenus(ref playMenu, ref buttons);
                 InfoController.instance.goToPlay = false;
             }
         }

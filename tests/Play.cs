@@ -17,6 +17,7 @@ public static class Play
         string data = Path.Combine(Path.GetTempPath(), "runner-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(data, "Songs"));
         UnityEngine.Random.InitState(seed);
+        Steamworks.SteamUserStats.ResetAllStats(true);
         Example.Host.Start(data);
         Engine.Run(0.1f);
         return data;
@@ -26,7 +27,6 @@ public static class Play
     public static void Restart(string data)
     {
         PlayerPrefs.Save();
-        Steamworks.SteamUserStats.ResetAllStats(true);
         Example.Host.Start(data);
         Engine.Run(0.1f);
     }

@@ -53,7 +53,7 @@ namespace UnityEngine
             Input.Clear();
             PlayerPrefs.Unload();
             Physics.Clear();
-            Screen.fullScreen = true;
+            Screen.SetResolution(1920, 1080, true);
             QualitySettings.SetQualityLevel(2);
         }
 
