@@ -16,7 +16,6 @@ namespace Example
             menu.menuMusic = menu.gameObject.AddComponent<AudioSource>();
             menu.menuMusic.clip = Build.Blank("menu music", 2f);
             menu.menuMusic.loop = true;
-            menu.menuMusic.Play();
 
             var canvas = Canvas();
             var title = Build.UI("Title", canvas.transform);

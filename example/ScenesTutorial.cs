@@ -20,7 +20,6 @@ namespace Example
             var source = g.AddComponent<AudioSource>();
             source.clip = TutorialSong();
             source.loop = true;
-            source.Play(); // Play On Awake
             g.AddComponent<AudioProcessor>();
             var tut = g.AddComponent<Tutorial>();
             var cam = p.camera.transform;

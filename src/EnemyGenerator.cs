@@ -66,8 +66,9 @@ public class EnemyGenerator : MonoBehaviour
             return;
         }
 
+        // Spread across the path, and a quarter as much up and down.
         Vector2 offset = Random.insideUnitCircle * spawnRadius;
-        Vector3 pos = new Vector3(offset.x, height + offset.y, player.position.z + zOffset);
+        Vector3 pos = new Vector3(offset.x, height + offset.y * 0.25f, player.position.z + zOffset);
         GameObject e = Instantiate(enemy, pos, Quaternion.identity);
         Enemy en = e.GetComponent<Enemy>();
         en.beatsLeft = Mathf.RoundToInt(Random.Range(enemyWaitTime.min, enemyWaitTime.max));

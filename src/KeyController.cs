@@ -45,11 +45,6 @@ public class KeyController : MonoBehaviour
 
     void Awake()
     {
-        if (instance != null && instance != this)
-        {
-            Destroy(gameObject);
-            return;
-        }
         instance = this;
         DontDestroyOnLoad(gameObject);
     }

@@ -17,11 +17,6 @@ public class SFXController : MonoBehaviour
 
     void Awake()
     {
-        if (instance != null && instance != this)
-        {
-            Destroy(gameObject);
-            return;
-        }
         instance = this;
         DontDestroyOnLoad(gameObject);
         source = GetComponent<AudioSource>();

@@ -41,6 +41,7 @@ namespace UnityEngine
         public AudioClip clip;
         public float volume = 1f;
         public bool loop;
+        public bool playOnAwake = true;
         public AudioMixerGroup outputAudioMixerGroup;
         [NonSerialized] bool playing, paused;
         [NonSerialized] float t;

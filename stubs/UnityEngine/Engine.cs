@@ -201,16 +201,23 @@ namespace UnityEngine
             if (deferring || g.asset || g.destroyed) return;
             foreach (Component c in g.components.ToArray())
             {
-                if (c is not MonoBehaviour mb || mb.destroyed || !g.activeInHierarchy) continue;
-                if (!mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }
-                if (mb.enabled && !mb.onEnabled && !mb.destroyed && g.activeInHierarchy)
-                {
-                    mb.onEnabled = true;
-                    Call(mb, "OnEnable");
-                }
+                if (c is AudioSource s && s.playOnAwake && s.enabled) s.Play();
+                if (c is MonoBehaviour mb) Wake(mb);
             }
             foreach (Transform k in g.tr.kids.ToArray())
                 if (k.go.activeSelfField) Activate(k.go);
+        }
+
+        /// <summary>Awake once, then OnEnable, for a script on an active object.</summary>
+        internal static void Wake(MonoBehaviour mb)
+        {
+            if (deferring || mb.go.asset || mb.destroyed || !mb.go.activeInHierarchy) return;
+            if (!mb.awoken) { mb.awoken = true; Call(mb, "Awake"); }
+            if (mb.enabled && !mb.onEnabled && !mb.destroyed && mb.go.activeInHierarchy)
+            {
+                mb.onEnabled = true;
+                Call(mb, "OnEnable");
+            }
         }
 
         internal static void Deactivate(GameObject g)

@@ -159,7 +159,7 @@ namespace UnityEngine
             c.go = this;
             components.Add(c);
             Engine.Register(c);
-            if (c is MonoBehaviour && activeInHierarchy) Engine.Activate(this);
+            if (c is MonoBehaviour mb) Engine.Wake(mb);
             return c;
         }
 
