@@ -194,8 +194,13 @@ public class RunTests
         Assert.False(enemy);
 
         // An enemy left alone attacks when its beats run out.
-        Finish();
+        while (!Play.Find<Enemy>()) Engine.Frame(Example.Host.FrameTime);
+        enemy = Play.Find<Enemy>();
+        enemy.beatsLeft = 2;
+        Play.Do("wait 1.5");
+        Assert.False(enemy);
         Assert.True(Level.lives < 5);
+        Finish();
         // Shots of one volley landing in the same step each count the kill, so two enemies give 2 or more.
         Assert.True(Stat("KILLS") >= 2);
         Assert.Equal(Stat("KILLS").ToString(), Play.Text("Enemies"));
