@@ -50,7 +50,6 @@ namespace UnityEngine
 
         public bool isPlaying => playing && !paused;
         public float time { get => t; set => t = Mathf.Clamp(value, 0, clip ? clip.length : 0); }
-        public int timeSamples => clip ? (int)(t * clip.frequency) : 0;
 
         public void Play()
         {
@@ -60,7 +59,6 @@ namespace UnityEngine
         public void Stop() { playing = false; paused = false; t = 0; }
         public void Pause() { if (playing) paused = true; }
         public void UnPause() => paused = false;
-        public void PlayOneShot(AudioClip c) => PlayOneShot(c, 1f);
         public void PlayOneShot(AudioClip c, float volumeScale) => oneShots.Add((c, volumeScale));
 
         internal void Advance(float dt)

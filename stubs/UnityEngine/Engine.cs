@@ -39,7 +39,6 @@ namespace UnityEngine
         public static readonly string[] layers = new string[32];
 
         public static void RegisterScene(int index, Action build) => scenes[index] = build;
-        public static bool HasScene(int index) => scenes.ContainsKey(index);
 
         /// <summary>Forgets every object, scene, input and setting (a fresh engine).</summary>
         public static void Reset()

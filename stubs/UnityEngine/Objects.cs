@@ -197,7 +197,6 @@ namespace UnityEngine
                 if (this is MonoBehaviour mb) Engine.EnabledChanged(mb);
             }
         }
-        public bool isActiveAndEnabled => enabledField && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -214,7 +213,6 @@ namespace UnityEngine
             catch (Exception e) { Debug.LogException(e); }
             return c;
         }
-        public void StopAllCoroutines() => Engine.coroutines.RemoveAll(c => c.owner == this);
     }
 
     public sealed class Coroutine

@@ -34,12 +34,6 @@ namespace UnityEngine
         public static implicit operator int(LayerMask m) => m.mask;
         public static implicit operator LayerMask(int m) => new LayerMask { mask = m };
         public static int NameToLayer(string layerName) => Array.IndexOf(Engine.layers, layerName);
-        public static int GetMask(params string[] names)
-        {
-            int m = 0;
-            foreach (string n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; }
-            return m;
-        }
     }
 
     public abstract class Collider : Behaviour
@@ -71,18 +65,14 @@ namespace UnityEngine
         public override Bounds bounds => World(center, size);
     }
 
-    public enum CollisionFlags { None = 0, Sides = 1, Above = 2, Below = 4 }
-
     public class CharacterController : Collider
     {
         public float height = 2f;
         public float radius = 0.5f;
         public Vector3 center;
         [NonSerialized] Vector3 velocityField;
-        [NonSerialized] bool grounded;
 
         public Vector3 velocity => velocityField;
-        public bool isGrounded => grounded;
         public override Bounds bounds
         {
             get
@@ -95,11 +85,10 @@ namespace UnityEngine
 
         /// <summary>Moves by the motion one axis at a time, stopping at the face of each solid
         /// collider in the way.</summary>
-        public CollisionFlags Move(Vector3 motion)
+        public void Move(Vector3 motion)
         {
             Transform t = go.tr;
             Vector3 start = t.position;
-            CollisionFlags flags = CollisionFlags.None;
             foreach (int axis in new[] { 1, 0, 2 })
             {
                 float d = motion[axis];
@@ -117,15 +106,11 @@ namespace UnityEngine
                     if (d > 0 && o.min[axis] >= b.max[axis] - 1e-4f) allowed = Math.Min(allowed, Math.Max(0, o.min[axis] - b.max[axis]));
                     if (d < 0 && o.max[axis] <= b.min[axis] + 1e-4f) allowed = Math.Max(allowed, Math.Min(0, o.max[axis] - b.min[axis]));
                 }
-                if (allowed != d)
-                    flags |= axis == 1 ? (d < 0 ? CollisionFlags.Below : CollisionFlags.Above) : CollisionFlags.Sides;
                 Vector3 p = t.position;
                 p[axis] += allowed;
                 t.position = p;
             }
-            grounded = (flags & CollisionFlags.Below) != 0;
             velocityField = Time.deltaTime > 0 ? (t.position - start) / Time.deltaTime : Vector3.zero;
-            return flags;
         }
     }
 

@@ -34,24 +34,15 @@ namespace UnityEngine
 
     public class Material : Object
     {
-        readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
-        public Material() { }
-        public Material(Material source) { foreach (var kv in source.colors) colors[kv.Key] = kv.Value; }
+        public readonly Dictionary<string, Color> colors = new Dictionary<string, Color>();
         public void SetColor(string name, Color value) => colors[name] = value;
-        public Color GetColor(string name) => colors.TryGetValue(name, out Color c) ? c : Color.white;
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
     }
 
     public class Renderer : Behaviour
     {
-        public Material sharedMaterial;
         [NonSerialized] Material own;
-        /// <summary>This renderer's own copy of its material, made on first use.</summary>
-        public Material material
-        {
-            get => own ??= sharedMaterial ? new Material(sharedMaterial) : new Material();
-            set => own = value;
-        }
+        /// <summary>This renderer's own material, made on first use.</summary>
+        public Material material => own ??= new Material();
     }
 
     public class LineRenderer : Renderer
@@ -73,7 +64,6 @@ namespace UnityEngine
         /// <summary>The last state it was told to play.</summary>
         [NonSerialized] public string playing = "";
         public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out bool b) && b;
         public void Play(string stateName) => playing = stateName;
     }
 
@@ -87,15 +77,13 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        byte[] raw = Array.Empty<byte>();
-        public TextureFormat format { get; }
+        public byte[] raw = Array.Empty<byte>();
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain)
         {
-            this.width = width; this.height = height; format = textureFormat;
+            this.width = width; this.height = height;
         }
         public void LoadRawTextureData(byte[] data) => raw = (byte[])data.Clone();
-        public byte[] GetRawTextureData() => raw;
         public void Apply() { }
     }
 

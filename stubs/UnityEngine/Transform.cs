@@ -55,7 +55,6 @@ namespace UnityEngine
             get => par is null ? lr : par.rotation * lr;
             set => lr = par is null ? value : Quaternion.Inverse(par.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 position
         {
             get => par is null ? lp : par.TransformPoint(lp);
@@ -94,7 +93,6 @@ namespace UnityEngine
         public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 anchoredPosition;
         public Vector2 sizeDelta = new Vector2(100, 100);
-        public Vector2 pivot = new Vector2(0.5f, 0.5f);
 
         internal override void CopyFrom(Transform src)
         {
@@ -102,7 +100,7 @@ namespace UnityEngine
             if (src is RectTransform r)
             {
                 anchorMin = r.anchorMin; anchorMax = r.anchorMax; anchoredPosition = r.anchoredPosition;
-                sizeDelta = r.sizeDelta; pivot = r.pivot;
+                sizeDelta = r.sizeDelta;
             }
         }
     }

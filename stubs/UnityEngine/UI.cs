@@ -13,7 +13,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     public class Image : Graphic
@@ -127,23 +126,15 @@ namespace UnityEngine.UI
         public RectTransform content;
         public Scrollbar horizontalScrollbar;
         public Scrollbar verticalScrollbar;
-        float h, vert = 1;
+        float h;
         public float horizontalNormalizedPosition
         {
             get => horizontalScrollbar ? horizontalScrollbar.value : h;
             set { h = Mathf.Clamp01(value); if (horizontalScrollbar) horizontalScrollbar.value = h; }
         }
-        public float verticalNormalizedPosition
-        {
-            get => verticalScrollbar ? verticalScrollbar.value : vert;
-            set { vert = Mathf.Clamp01(value); if (verticalScrollbar) verticalScrollbar.value = vert; }
-        }
     }
 
-    public class GridLayoutGroup : MonoBehaviour
-    {
-        public Vector2 cellSize = new Vector2(100, 100);
-    }
+    public class GridLayoutGroup : MonoBehaviour { }
 }
 
 namespace UnityEngine
