@@ -146,16 +146,8 @@ namespace Example
             robot.aimVisual2 = Aim("Right Aim", body, new Vector3(2.5f, 6, -2.5f));
 
             // The run's obstacles (ScenesRun.cs): a side's list leaves that side open.
-            var obstacles = Build.Add<ObstaclesHolder>("Obstacles");
-            obstacles.allObstacles = new[]
-            {
-                Obstacle("Hurdle", 2f, false, 0.5f, Part(0, 0.5f, 0.25f, 8.5f, 1, 0.5f)),
-                Obstacle("Slide Bar", 0.5f, false, 2f, Part(0, 2.25f, 1, 8.5f, 2, 2)),
-            };
-            obstacles.leftObstacles = new[] { Obstacle("Left Gap", 1f, false, 2f, Part(1.875f, 1.5f, 1, 4.75f, 3, 2)) };
-            obstacles.rightObstacles = new[] { Obstacle("Right Gap", 1f, false, 2f, Part(-1.875f, 1.5f, 1, 4.75f, 3, 2)) };
-            obstacles.midObstacles = new[] { Obstacle("Mid Hurdle", 2f, false, 0.5f, Part(0, 0.5f, 0.25f, 3.5f, 1, 0.5f)) };
-            robot.obstacles = obstacles;
+            robot.obstacles = Build.Add<ObstaclesHolder>("Obstacles");
+            Obstacles(robot.obstacles);
             robot.spawn = Build.Obj("Obstacle Spawn", holder, new Vector3(0, 0, 30)).transform;
             // Where a player who never stops would be; the robot moves it on.
             robot.playerPos = Build.Obj("Player Pos", null, p.movement.transform.position).transform;

@@ -83,7 +83,7 @@ namespace Example
             var hidden = levelObj.AddComponent<AudioSource>();
             hidden.volume = 0f;
             levelObj.AddComponent<AudioProcessor>();
-            ObstaclesHolder obstacles = levelObj.AddComponent<ObstaclesHolder>();
+            Obstacles(levelObj.AddComponent<ObstaclesHolder>());
             var level = levelObj.AddComponent<LevelGenerator>();
             level.bassReader = Reader("Bass", levelObj.transform, hidden, 20f, 250f, 3f);
             level.midReader = Reader("Mid", levelObj.transform, hidden, 250f, 4000f, 6f);
@@ -105,7 +105,24 @@ namespace Example
             level.life = parts.life;
             level.hurt = parts.hurt;
 
-            // Obstacles are spawned at x = 0 on the ground; the path runs from x -4.25 to 4.25.
+            // Enemies keep ahead of the player at about the gun's height, within the path.
+            var enemy = Build.Prefab("Enemy");
+            enemy.tag = "LockOnable";
+            enemy.layer = Build.Enemy;
+            var box = enemy.AddComponent<BoxCollider>();
+            box.size = Vector3.one * 2f;
+            box.isTrigger = true;
+            enemy.AddComponent<Enemy>().ani = enemy.AddComponent<Animator>();
+            var enemies = Build.Add<EnemyGenerator>("Enemy Generator");
+            enemies.enemy = enemy;
+            enemies.height = 1.6f;
+            enemies.spawnRadius = 2.5f;
+        }
+
+        /// <summary>The obstacle prefabs of each kind. They are spawned at x = 0 on the ground;
+        /// the path runs from x -4.25 to 4.25.</summary>
+        static void Obstacles(ObstaclesHolder obstacles)
+        {
             var hurdle = Obstacle("Hurdle", 2f, false, 0.5f, Part(0, 0.5f, 0.25f, 8.5f, 1, 0.5f));
             var slide = Obstacle("Slide Bar", 0.5f, false, 2f, Part(0, 2.25f, 1, 8.5f, 2, 2));
             // A side's obstacles come when the line is on that side (|x| > 1.25): a block leaving
@@ -121,19 +138,6 @@ namespace Example
             obstacles.leftObstacles = new[] { leftGap, leftWall };
             obstacles.rightObstacles = new[] { rightGap, rightWall };
             obstacles.midObstacles = new[] { midHurdle, midSlide };
-
-            // Enemies keep ahead of the player at about the gun's height, within the path.
-            var enemy = Build.Prefab("Enemy");
-            enemy.tag = "LockOnable";
-            enemy.layer = Build.Enemy;
-            var box = enemy.AddComponent<BoxCollider>();
-            box.size = Vector3.one * 2f;
-            box.isTrigger = true;
-            enemy.AddComponent<Enemy>().ani = enemy.AddComponent<Animator>();
-            var enemies = Build.Add<EnemyGenerator>("Enemy Generator");
-            enemies.enemy = enemy;
-            enemies.height = 1.6f;
-            enemies.spawnRadius = 2.5f;
         }
 
         static VisModifierValueReader Reader(string name, Transform parent, AudioSource source, float min, float max, float sensitivity)
