@@ -44,15 +44,8 @@ namespace Example
             fight.blur = Build.Image("Blur", p.canvas).gameObject;
             fight.blur.SetActive(false);
 
-            var paused = Build.UI("Paused", p.canvas);
-            Build.Text("Paused Title", paused.transform, "PAUSED");
-            var menu = Build.UI("Pause Menu", paused.transform);
-            var resume = Build.Button("Resume", menu.transform, "RESUME", fight.Unpause);
-            var end = Build.Button("EndFight", menu.transform, "END FIGHT", fight.End);
-            Build.Column(resume, end);
-            Build.ControllerInput(paused, resume, resume, end);
-            paused.SetActive(false);
-            fight.pausedUI = paused;
+            fight.pausedUI = PauseUI(p.canvas, fight.Unpause, "EndFight", "END FIGHT", fight.End);
+            fight.pausedUI.SetActive(false);
 
             var final = Build.UI("Boss Final UI", p.canvas).AddComponent<BossFinalUI>();
             final.won = Build.UI("Won", final.transform);

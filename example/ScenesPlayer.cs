@@ -24,6 +24,19 @@ namespace Example
             return canvas;
         }
 
+        /// <summary>The pause screen: resume, or end the song or fight.</summary>
+        static GameObject PauseUI(Transform canvas, UnityEngine.Events.UnityAction resume, string endName, string endLabel, UnityEngine.Events.UnityAction end)
+        {
+            var paused = Build.UI("Paused", canvas);
+            Build.Text("Paused Title", paused.transform, "PAUSED");
+            var menu = Build.UI("Pause Menu", paused.transform);
+            var resumeButton = Build.Button("Resume", menu.transform, "RESUME", resume);
+            var endButton = Build.Button(endName, menu.transform, endLabel, end);
+            Build.Column(resumeButton, endButton);
+            Build.ControllerInput(menu, resumeButton, resumeButton, endButton);
+            return paused;
+        }
+
         /// <summary>A long floor from behind the start to far ahead.</summary>
         static void Ground(float length = 20000f)
         {

@@ -48,14 +48,7 @@ namespace Example
             game.percentBar = Build.Rect(bar);
 
             // Pause: resume, or end the song and go to the score screen.
-            var paused = Build.UI("Paused", canvas);
-            Build.Text("Paused Title", paused.transform, "PAUSED");
-            var pauseMenu = Build.UI("Pause Menu", paused.transform);
-            var resume = Build.Button("Resume", pauseMenu.transform, "RESUME", game.Unpause);
-            var end = Build.Button("EndSong", pauseMenu.transform, "END SONG", game.FinishGame);
-            Build.Column(resume, end);
-            Build.ControllerInput(pauseMenu, resume, resume, end);
-            game.pausedUI = paused;
+            game.pausedUI = PauseUI(canvas, game.Unpause, "EndSong", "END SONG", game.FinishGame);
 
             var scoreUI = Build.UI("Score Screen", canvas).AddComponent<FinalScoreUI>();
             Transform s = scoreUI.transform;
