@@ -24,6 +24,8 @@ public class DirectoryList : MonoBehaviour
 
     public void Refresh()
     {
+        KeyController.instance.controllerCursor.SetParent(KeyController.instance.transform);
+        KeyController.instance.controllerCursor.gameObject.SetActive(false);
         for (int i = 0; i < entries.Count; i++)
         {
             Destroy(entries[i]);

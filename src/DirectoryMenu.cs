@@ -51,6 +51,10 @@ public class DirectoryMenu : MonoBehaviour
         }
         current = folder;
         currentPath.text = folder;
+        // The controller's cursor may sit on a button that goes; hidden, it comes back on the
+        // panel's start control.
+        KeyController.instance.controllerCursor.SetParent(KeyController.instance.transform);
+        KeyController.instance.controllerCursor.gameObject.SetActive(false);
         for (int i = 0; i < folders.Count; i++)
         {
             Destroy(folders[i]);
@@ -78,17 +82,14 @@ public class DirectoryMenu : MonoBehaviour
             move.left = quickAccess[0].GetComponent<RectTransform>();
             move.right = quickAccess[0].GetComponent<RectTransform>();
         }
-        if (folders.Count > 0)
-        {
-            aboveList.down = folders[0].GetComponent<RectTransform>();
-            belowList.up = folders[folders.Count - 1].GetComponent<RectTransform>();
-        }
+        aboveList.down = folders.Count > 0 ? folders[0].GetComponent<RectTransform>() : belowList.GetComponent<RectTransform>();
+        belowList.up = folders.Count > 0 ? folders[folders.Count - 1].GetComponent<RectTransform>() : aboveList.GetComponent<RectTransform>();
     }
 
     //Call in onClick of the up button
     public void Up()
     {
-        DirectoryInfo parent = Directory.GetParent(current.TrimEnd('/', '\\'));
+        DirectoryInfo parent = new DirectoryInfo(current).Parent;
         if (parent != null)
         {
             Open(parent.FullName);
@@ -99,7 +100,9 @@ public class DirectoryMenu : MonoBehaviour
     //Call in onClick of the add button
     public void AddCurrent()
     {
-        if (!InfoController.instance.directories.Contains(current))
+        // One folder is one entry, with or without the separator at its end.
+        string full = Path.GetFullPath(current).TrimEnd('/', '\\');
+        if (!InfoController.instance.directories.Exists(d => Path.GetFullPath(d).TrimEnd('/', '\\') == full))
         {
             InfoController.instance.directories.Add(current);
             InfoController.instance.UpdatePrefValues();

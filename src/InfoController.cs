@@ -65,12 +65,13 @@ public class InfoController : MonoBehaviour
         showHand = PlayerPrefs.GetInt("showHand", showHand ? 1 : 0) == 1;
 
         // The folders are kept as one string, one folder a line. The game's own Songs folder is
-        // the default.
+        // the default, made when it is missing; any other folder that no longer exists is left out.
+        Directory.CreateDirectory(Application.dataPath + "/Songs/");
         string dirs = PlayerPrefs.GetString("directories", Application.dataPath + "/Songs/");
         directories = new List<string>();
         foreach (string d in dirs.Split('\n'))
         {
-            if (d != string.Empty)
+            if (d != string.Empty && Directory.Exists(d))
             {
                 directories.Add(d);
             }

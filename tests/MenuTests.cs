@@ -75,15 +75,32 @@ public class MenuTests
         Assert.Equal(new[] { "a", "b" }, Songs());
         Assert.True(Interactable("PlaySong"));
 
-        // MP3s of every folder first, then OGGs, then WAVs.
-        Play.Do("click SongFolders", "click Folder(Clone)", "click AddFolder");
+        // With the controller: into More, then ADD FOLDER. The Songs folder reached by UP is the
+        // one already chosen. MP3s of every folder first, then OGGs, then WAVs.
+        Play.Do("controller on", "click SongFolders", "wait 0.02");
+        Play.Do(Push("ControllerHorizontal", 1).Concat(Push("ControllerVertical", -1)).Append("press Submit").ToArray());
+        Assert.Equal(more, Play.Text("CurrentPath"));
+        Play.Do(Push("ControllerHorizontal", 1).Concat(Push("ControllerVertical", -1)).Append("press Submit").ToArray());
+        Play.Do("click Up", "click AddFolder");
         Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<Text>().Count(x => x.name == "Directory Text"));
         Play.Do("click Done");
         Assert.Equal(new[] { "a", "d", "b", "c" }, Songs());
 
-        Play.Do("click SongFolders", "click Directory(Clone)", "click Done");
+        // UP, DONE, down to the first chosen folder, which goes.
+        Play.Do("click SongFolders", "wait 0.02");
+        Play.Do(Push("ControllerHorizontal", 1, 2).Concat(Push("ControllerVertical", -1)).Append("press Submit").ToArray());
+        Play.Do("click Done");
         Assert.Equal(new[] { "d", "c" }, Songs());
         Assert.Equal(more, PlayerPrefs.GetString("directories"));
+        Play.NoErrors();
+
+        // UP at the root stays there; a chosen folder deleted from disk is left out.
+        Play.Do(Enumerable.Repeat("click Up", 20).Prepend("click SongFolders").ToArray());
+        Assert.Equal("/", Play.Text("CurrentPath"));
+        Directory.Delete(more, true);
+        Play.Restart(data);
+        Play.Do("press Space", "click Play");
+        Assert.Equal("PLEASE IMPORT MUSIC", Play.Text("SongName"));
         Play.NoErrors();
     }
 
