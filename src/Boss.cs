@@ -85,6 +85,11 @@ public class Boss : MonoBehaviour
 
         public virtual void HurtPlayer()
         {
+            // Nothing after the win turns it into a loss.
+            if(BossFight.instance.won)
+            {
+                return;
+            }
             lives -= 1;
             for(int i = 0; i < hearts.Count; i ++)
             {

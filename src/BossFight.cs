@@ -127,6 +127,7 @@ public class BossFight : MonoBehaviour, AudioProcessor.AudioCallbacks
             if(Input.GetKeyDown(KeyController.instance.restartSong) || Input.GetButtonDown("ControllerRestartSong"))
             {
                 KeyController.instance.controllerCursor.SetParent(KeyController.instance.transform);
+                Time.timeScale = 1;
                 SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
             }
 
@@ -229,13 +230,16 @@ public class BossFight : MonoBehaviour, AudioProcessor.AudioCallbacks
             if(Input.GetKeyDown(KeyCode.R))
             {
                 KeyController.instance.controllerCursor.SetParent(KeyController.instance.transform);
+                Time.timeScale = 1;
                 SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
             }
 
-            // GetKey reloads scene 1 on any frame Escape is held, in any state.
+            // GetKey reloads scene 1 on any frame Escape is held, in any state, with time running
+            // again.
             if(Input.GetKey(KeyCode.Escape))
             {
                 KeyController.instance.controllerCursor.SetParent(KeyController.instance.transform);
+                Time.timeScale = 1;
                 SceneManager.LoadScene(1);
             }   
 
@@ -251,6 +255,11 @@ public class BossFight : MonoBehaviour, AudioProcessor.AudioCallbacks
         public void onOnbeatDetected()
         {
             beatCounter ++;
+            // A won fight is over: nothing attacks any more.
+            if(won)
+            {
+                return;
+            }
 
             currentBoss.Attack();
             currentBoss.Beat();

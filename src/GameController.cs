@@ -76,11 +76,12 @@ public class GameController : MonoBehaviour
         if(Input.GetKeyDown(KeyController.instance.restartSong) || Input.GetButtonDown("ControllerRestartSong"))
         {
             KeyController.instance.controllerCursor.SetParent(KeyController.instance.transform);
+            Time.timeScale = 1f;
             SceneManager.LoadScene(SceneManager.GetActiveScene().buildIndex);
         }
 
-        // Scene and restart input is read above this point so it still works while paused. Update
-        // keeps running at timeScale 0.
+        // Scene and restart input is read above this point so it still works while paused (Update
+        // keeps running at timeScale 0); a restart sets time running again.
         if (paused)
         {
             return;

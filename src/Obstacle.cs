@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// An obstacle on the path. Its solid colliders block the player; passing it counts a dodge, and
-/// it removes itself once far behind the player.
+/// An obstacle on the path. Its solid colliders block the player; passing it without being
+/// blocked counts a dodge, and it removes itself once far behind the player.
 /// </summary>
 public class Obstacle : MonoBehaviour
 {
@@ -20,19 +20,34 @@ public class Obstacle : MonoBehaviour
     public float removeDistance = 10f;
 
     Transform player;
+    CharacterController playerBody;
     bool passed;
+    bool blocked;
 
     void Start()
     {
         player = GameObject.FindGameObjectWithTag("Player").transform;
+        playerBody = player.GetComponent<CharacterController>();
     }
 
     void Update()
     {
+        // The player pressed against its front: the player's box, a little ahead, runs into a
+        // solid part. A blocked player is pulled past it, which is no dodge.
+        Bounds ahead = playerBody.bounds;
+        ahead.center += Vector3.forward * 0.05f;
+        for (int i = 0; i < transform.childCount && !passed; i++)
+        {
+            Collider part = transform.GetChild(i).GetComponent<Collider>();
+            if (part && !part.isTrigger && part.bounds.Intersects(ahead))
+            {
+                blocked = true;
+            }
+        }
         if (!passed && player.position.z > transform.position.z + length)
         {
             passed = true;
-            if (LevelGenerator.instance)
+            if (LevelGenerator.instance && !blocked)
             {
                 LevelGenerator.instance.AddObstacleCount();
             }

@@ -176,6 +176,7 @@ public class SharkBoss : Boss {
                 enemySpawner.maxEnemies = maxEnemies;
                 enemySpawner.waitTime = spawnWaitTime;
                 enemySpawner.enemyWaitTime = beatTillEnemyAttack;
+                enemySpawner.spawnWait = beatTillEnemySpawn;
                 enemySpawner.spawnRadius = spawnRadius;
                 enemySpawner.zOffset = zOffset;
             }

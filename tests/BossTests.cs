@@ -77,6 +77,8 @@ public class BossTests
         Boss.health = 1;
         Play.Do("hold Mouse0");
         Until(() => Play.Find<BossFight>().won, 30);
+        // Won is won: a hit in the results wait takes no life, not even the last.
+        Boss.lives = 1;
         Play.Do("release Mouse0", "wait 0.1");
         Assert.True(Active("Won") && !Active("Failed") && !Active("Gameplay"));
         Assert.Equal("Played on Normal", Play.Text("Difficulty"));
@@ -108,7 +110,9 @@ public class BossTests
         Assert.False(Active("Paused"));
         Assert.True(fight.GetComponent<AudioSource>().isPlaying);
 
-        Play.Do("press R", "wait 0.1");
+        // R from the pause screen starts again with time running; so does Escape to the menu.
+        Play.Do("press Exit", "press R", "wait 0.1");
+        Assert.Equal(1f, Time.timeScale);
         Assert.Equal(4, Engine.activeScene);
         Assert.NotSame(fight, Play.Find<BossFight>());
         Play.Do("press Exit", "click EndFight", "wait 0.1");
@@ -126,8 +130,9 @@ public class BossTests
         Assert.Equal(1, Engine.activeScene);
 
         Fight("ROBOT", "Insane", 1);
-        Play.Do("press Escape");
+        Play.Do("press Exit", "press Escape");
         Assert.Equal(1, Engine.activeScene);
+        Assert.Equal(1f, Time.timeScale);
         Play.NoErrors();
     }
 

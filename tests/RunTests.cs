@@ -105,10 +105,10 @@ public class RunTests
         Assert.False(Game.paused);
         Assert.Equal(1f, Time.timeScale);
 
-        // R starts the song again with every heart.
-        Play.Do("press R", "wait 0.1");
+        // R starts the song again with every heart, from the pause screen too, with time running.
+        Play.Do("press Exit", "press R", "wait 1.1");
         Assert.Equal(5, Level.lives);
-        Assert.Equal("3", Play.Text("Countdown"));
+        Assert.Equal("2", Play.Text("Countdown"));
 
         // Kept on the line for 20 s the score climbs at x2.
         Steer(27.5f);
@@ -166,6 +166,9 @@ public class RunTests
         Assert.Equal(1f, Time.timeScale);
         Assert.Equal("", Play.Text("Song Count"));
         Assert.StartsWith("Finished Song 1", Play.Text("Percent"));
+        // Left alone, the player ran into an obstacle: a hit is no dodge.
+        Assert.Equal(4, Level.lives);
+        Assert.Equal("0", Play.Text("Obstacles"));
         Play.NoErrors();
     }
 
