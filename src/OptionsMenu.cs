@@ -25,7 +25,7 @@ public class OptionsMenu : MonoBehaviour
     /// </summary>
     void OnEnable()
     {
-        float aspect = Screen.currentResolution.width / Screen.currentResolution.height;
+        float aspect = (float)Screen.currentResolution.width / Screen.currentResolution.height;
         //Resolution stuff
         if (!Application.isEditor)
         {
@@ -34,7 +34,7 @@ public class OptionsMenu : MonoBehaviour
             {
                 bool add = true;
                 //If the resolution aspect is not the same as the user's resolution (which means really big or really small), we won't add it
-                if (Screen.resolutions[i].width / Screen.resolutions[i].height != aspect)
+                if ((float)Screen.resolutions[i].width / Screen.resolutions[i].height != aspect)
                 {
                     add = false;
                 }

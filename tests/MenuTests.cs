@@ -148,7 +148,6 @@ public class MenuTests
         Assert.InRange(InfoController.instance.song.length, 2.9f, 3.1f);
 
         Play.Restart(data);
-        SteamUserStats.SetStat("ACCSCORE", 5000000f);
         Play.Do("press Space", "click Play", "click BossFight");
         Choose("three");
         Choose("SHARK");
@@ -170,10 +169,12 @@ public class MenuTests
         Play.Do("press Space", "click Options");
         Assert.Equal("High", Play.Text("Quality Label"));
         Assert.Equal("1920 x 1080", Play.Text("Resolution Label"));
+        // Only sizes of the screen's aspect are listed.
+        Assert.Equal(new[] { "1280 x 720", "1600 x 900", "1920 x 1080" }, Play.Find("Resolution").GetComponent<Dropdown>().options.Select(o => o.text));
         Play.Do("set Quality 0", "set Resolution 1", "click Fullscreen", "click SafeMode", "click InvertMouse", "click ShowHand",
             "set Music 0.5", "set Sound 0.25", "set Sensitivity 3", "set Language 1", "click Apply", "wait 0.1");
         Assert.Equal(0, QualitySettings.GetQualityLevel());
-        Assert.Equal(1280, Screen.width);
+        Assert.Equal(1600, Screen.width);
         Assert.False(Screen.fullScreen);
         // The menu reloads in the new language, back on the play menu.
         Assert.Equal("ATRÁS", Play.Text("Close Text"));
@@ -187,6 +188,8 @@ public class MenuTests
         Assert.Equal("PULSA CUALQUIER TECLA", Play.Text("PressAnyKey"));
         Play.Do("press Space", "click Options");
         Assert.Equal("Español", Play.Text("Language Label"));
+        Assert.Equal(("1600 x 900", "Low"), (Play.Text("Resolution Label"), Play.Text("Quality Label")));
+        Assert.False(Play.Find("Fullscreen").GetComponent<Toggle>().isOn);
         Assert.Equal("IDIOMA", Play.Text("LanguageTitle"));
         Assert.True(Play.Find("SafeMode").GetComponent<Toggle>().isOn);
         Assert.Equal(3f, Play.Find("Sensitivity").GetComponent<Slider>().value);
@@ -233,13 +236,15 @@ public class MenuTests
     [Fact]
     public void SteamProfileAndStatsReset()
     {
-        Play.Start();
+        string data = Play.Start();
         Play.Do("press Space", "wait 0.05");
         Assert.Equal("Player", Play.Text("PlayerName"));
         Assert.Equal("Rank 1", Play.Text("PlayerRank"));
         Assert.Equal(184, Play.Find("Avatar").GetComponent<Image>().sprite.texture.width);
 
-        SteamUserStats.SetStat("ACCSCORE", 1f);
+        // The stats outlast the program: the rank after a second start.
+        SteamUserStats.SetStat("ACCSCORE", 5000000f);
+        Assert.Contains("PlayerRank: Rank 2", Play.Program(data, "wait 0.5", "press Space", "wait 0.05", "show"));
         Play.Do("press Y");
         Assert.True(SteamUserStats.GetStat("ACCSCORE", out float _));
         Play.Do("hold R", "press Y", "release R");

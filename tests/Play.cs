@@ -2,6 +2,7 @@
 // them, song files made for a test, and a look at the loaded scene. The engine stand-in is one
 // static world, so the tests run one at a time.
 using System;
+using System.Diagnostics;
 using System.IO;
 using NAudio.Wave;
 using UnityEngine;
@@ -17,7 +18,6 @@ public static class Play
         string data = Path.Combine(Path.GetTempPath(), "runner-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Path.Combine(data, "Songs"));
         UnityEngine.Random.InitState(seed);
-        Steamworks.SteamUserStats.ResetAllStats(true);
         Example.Host.Start(data);
         Engine.Run(0.1f);
         return data;
@@ -29,6 +29,21 @@ public static class Play
         PlayerPrefs.Save();
         Example.Host.Start(data);
         Engine.Run(0.1f);
+    }
+
+    /// <summary>The start run as a program of its own on the data folder; returns what it printed.</summary>
+    public static string Program(string data, params string[] commands)
+    {
+        string dll = Path.Combine(AppContext.BaseDirectory, "Example.dll");
+        var start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true };
+        start.ArgumentList.Add(dll);
+        start.ArgumentList.Add(data);
+        using Process p = Process.Start(start);
+        p.StandardInput.Write(string.Join("\n", commands) + "\n");
+        p.StandardInput.Close();
+        string output = p.StandardOutput.ReadToEnd();
+        p.WaitForExit();
+        return output;
     }
 
     /// <summary>Runs the commands; returns what they printed.</summary>

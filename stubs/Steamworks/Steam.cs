@@ -1,7 +1,11 @@
 // Stand-in for the Steam client API (Steamworks): a signed-in user with a blank 184x184 avatar,
-// and stats kept by name in memory. No Steam client or server is reached.
+// and stats kept by name in a file in the data folder, as Steam keeps them for the player between
+// starts. No Steam client or server is reached.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
 
 namespace Steamworks
 {
@@ -43,25 +47,52 @@ namespace Steamworks
 
     public static class SteamUserStats
     {
-        static readonly Dictionary<string, double> stats = new Dictionary<string, double>();
+        static string FilePath => Path.Combine(UnityEngine.Application.persistentDataPath, "SteamStats.txt");
+
+        /// <summary>The stats in the file: one a line, name and value.</summary>
+        static Dictionary<string, double> Read()
+        {
+            var stats = new Dictionary<string, double>();
+            if (!File.Exists(FilePath)) return stats;
+            foreach (string line in File.ReadAllLines(FilePath))
+            {
+                string[] p = line.Split('\t');
+                stats[p[0]] = double.Parse(p[1], CultureInfo.InvariantCulture);
+            }
+            return stats;
+        }
+
+        static bool Write(Dictionary<string, double> stats)
+        {
+            Directory.CreateDirectory(UnityEngine.Application.persistentDataPath);
+            File.WriteAllLines(FilePath, stats.Select(s => s.Key + "\t" + s.Value.ToString("R", CultureInfo.InvariantCulture)));
+            return true;
+        }
+
+        static bool Set(string name, double value)
+        {
+            Dictionary<string, double> stats = Read();
+            stats[name] = value;
+            return Write(stats);
+        }
 
         public static bool RequestCurrentStats() => true;
         public static bool RequestUserStats(CSteamID steamIDUser) => true;
         public static bool StoreStats() => true;
         public static bool GetStat(string pchName, out int pData)
         {
-            bool ok = stats.TryGetValue(pchName, out double v);
+            bool ok = Read().TryGetValue(pchName, out double v);
             pData = (int)v;
             return ok;
         }
         public static bool GetStat(string pchName, out float pData)
         {
-            bool ok = stats.TryGetValue(pchName, out double v);
+            bool ok = Read().TryGetValue(pchName, out double v);
             pData = (float)v;
             return ok;
         }
-        public static bool SetStat(string pchName, int nData) { stats[pchName] = nData; return true; }
-        public static bool SetStat(string pchName, float fData) { stats[pchName] = fData; return true; }
-        public static bool ResetAllStats(bool bAchievementsToo) { stats.Clear(); return true; }
+        public static bool SetStat(string pchName, int nData) => Set(pchName, nData);
+        public static bool SetStat(string pchName, float fData) => Set(pchName, fData);
+        public static bool ResetAllStats(bool bAchievementsToo) => Write(new Dictionary<string, double>());
     }
 }

@@ -52,8 +52,6 @@ namespace UnityEngine
             Input.Clear();
             PlayerPrefs.Unload();
             Physics.Clear();
-            Screen.SetResolution(1920, 1080, true);
-            QualitySettings.SetQualityLevel(2);
         }
 
         /// <summary>Loads a scene at once (the first scene of the program).</summary>
@@ -74,7 +72,6 @@ namespace UnityEngine
         /// then the frame's destroys and a requested scene load.</summary>
         public static void Frame(float dt = 1f / 60f)
         {
-            Time.unscaledDeltaTime = dt;
             foreach (AudioSource s in sources.ToArray()) s.Advance(dt);
             RunStarts();
             fixedAccumulator += dt * Time.timeScale;
@@ -436,7 +433,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float time { get; internal set; }
         public static int frameCount { get; internal set; }
@@ -446,7 +442,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) => Engine.log.WriteLine("[log] " + message);
-        public static void LogWarning(object message) => Engine.log.WriteLine("[warning] " + message);
         public static void LogError(object message) => Engine.log.WriteLine("[error] " + message);
         public static void LogException(Exception e)
         {

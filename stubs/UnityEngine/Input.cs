@@ -30,7 +30,6 @@ namespace UnityEngine
         public static bool GetButtonDown(string buttonName) => down.Contains(buttonName);
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
         public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-        public static bool anyKey => held.Count > 0;
         public static bool anyKeyDown => down.Count > 0;
         public static string[] GetJoystickNames() => (string[])joysticks.Clone();
 

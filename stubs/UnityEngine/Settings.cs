@@ -92,11 +92,17 @@ namespace UnityEngine
         public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
     }
 
+    // The screen and quality settings are kept in PlayerPrefs, as the engine's player keeps them
+    // between starts.
     public static class Screen
     {
-        public static int width { get; private set; } = 1920;
-        public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; } = true;
+        public static int width => PlayerPrefs.GetInt("Screenmanager Resolution Width", 1920);
+        public static int height => PlayerPrefs.GetInt("Screenmanager Resolution Height", 1080);
+        public static bool fullScreen
+        {
+            get => PlayerPrefs.GetInt("Screenmanager Fullscreen mode", 1) == 1;
+            set => PlayerPrefs.SetInt("Screenmanager Fullscreen mode", value ? 1 : 0);
+        }
         public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static Resolution[] resolutions => new[]
         {
@@ -106,15 +112,19 @@ namespace UnityEngine
             new Resolution { width = 1920, height = 1080, refreshRate = 60 },
             new Resolution { width = 1920, height = 1080, refreshRate = 144 },
         };
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static void SetResolution(int w, int h, bool full)
+        {
+            PlayerPrefs.SetInt("Screenmanager Resolution Width", w);
+            PlayerPrefs.SetInt("Screenmanager Resolution Height", h);
+            fullScreen = full;
+        }
     }
 
     public static class QualitySettings
     {
-        static int level = 2;
         public static string[] names => new[] { "Low", "Medium", "High", "Ultra" };
-        public static int GetQualityLevel() => level;
-        public static void SetQualityLevel(int index) => level = Mathf.Clamp(index, 0, names.Length - 1);
+        public static int GetQualityLevel() => PlayerPrefs.GetInt("UnityGraphicsQuality", 2);
+        public static void SetQualityLevel(int index) => PlayerPrefs.SetInt("UnityGraphicsQuality", Mathf.Clamp(index, 0, names.Length - 1));
     }
 
     public enum CursorLockMode { None, Locked, Confined }
@@ -122,6 +132,5 @@ namespace UnityEngine
     public static class Cursor
     {
         public static CursorLockMode lockState { get; set; }
-        public static bool visible { get; set; } = true;
     }
 }
