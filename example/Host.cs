@@ -4,8 +4,9 @@
 //   press NAME          a key (KeyCode name) or virtual button down for one frame, then that frame
 //   hold NAME / release NAME
 //   axis NAME VALUE     sets an axis (Horizontal, ControllerVertical, ...)
-//   click NAME          the active UI control of that name: a Button's onClick (when interactable),
-//                       a Toggle flipped, a Dropdown opened; then one frame
+//   click NAME          the active UI control of that name, or else the first that shows that
+//                       text: a Button's onClick (when interactable), a Toggle flipped, a Dropdown
+//                       opened; then one frame
 //   set NAME VALUE      a Slider's, Dropdown's or Toggle's value; then one frame
 //   controller on|off   a joystick connected or not
 //   focus on|off        the window gets or loses focus (OnApplicationPause)
@@ -52,14 +53,22 @@ namespace Example
                 case "axis": Input.SetAxis(arg, Number(value)); break;
                 case "controller": Input.SetController(arg == "on"); break;
                 case "focus": Engine.ApplicationPause(arg == "off"); break;
-                case "click": Click(arg, output); Engine.Frame(FrameTime); break;
-                case "set": Set(arg, value, output); Engine.Frame(FrameTime); break;
+                case "click": Logged(() => Click(arg, output)); Engine.Frame(FrameTime); break;
+                case "set": Logged(() => Set(arg, value, output)); Engine.Frame(FrameTime); break;
                 case "show": Show(output); break;
                 default: output.WriteLine("unknown command: " + line.Trim()); break;
             }
         }
 
         static float Number(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+        /// <summary>A control's handlers: what they throw is logged and the program goes on, as the
+        /// engine does for every other callback.</summary>
+        static void Logged(Action handlers)
+        {
+            try { handlers(); }
+            catch (Exception e) { Debug.LogException(e); }
+        }
 
         /// <summary>The first active object of that name in the loaded scenes.</summary>
         public static GameObject Find(string name)
@@ -69,9 +78,21 @@ namespace Example
             return null;
         }
 
+        /// <summary>The first active control that shows the text (its label, or a text inside it).</summary>
+        static GameObject Shown(string text)
+        {
+            foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>())
+            {
+                if (t.text != text) continue;
+                for (Transform c = t.transform; c != null; c = c.parent)
+                    if (c.GetComponent<Selectable>()) return c.gameObject;
+            }
+            return null;
+        }
+
         static void Click(string name, TextWriter output)
         {
-            GameObject g = Find(name);
+            GameObject g = Find(name) ?? Shown(name);
             if (g == null) { output.WriteLine("no active control named " + name); return; }
             if (g.GetComponent<Button>() is Button b)
             {

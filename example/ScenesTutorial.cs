@@ -59,7 +59,6 @@ namespace Example
                 "Destroy all the enemies",
             };
             tut.finishedText = "Tutorial complete!";
-            Build.Text("Exit Hint", p.canvas, "PRESS ESC TO EXIT");
         }
 
         /// <summary>A minute of kick drum, one every half second.</summary>

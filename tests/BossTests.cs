@@ -33,8 +33,7 @@ public class BossTests
         string data = Play.Start();
         Play.Wav(Path.Combine(data, "Songs"), "fight.wav", 150, t => Play.Kick(t));
         SteamUserStats.SetStat("ACCSCORE", 10000000f);
-        Play.Do("press Space", "click Play", "click BossFight", "click " + difficulty);
-        Object.FindObjectsOfType<BossButton>().First(b => b.name.text == boss).GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+        Play.Do("press Space", "click Play", "click BossFight", "click " + difficulty, "click " + boss);
         UnityEngine.Random.InitState(seed);
         Play.Do("click PlaySong", "wait 0.02");
         Assert.Equal(boss, Play.Find<BossFight>().statName);

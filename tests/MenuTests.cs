@@ -16,14 +16,6 @@ public class MenuTests
     static bool Interactable(string name) => Play.Find(name).GetComponent<Button>().interactable;
     static string Cursor() => KeyController.instance.controllerCursor.parent.name;
 
-    /// <summary>Clicks the interactable list button (song, map or boss) that shows the label.</summary>
-    static void Choose(string label)
-    {
-        Button b = UnityEngine.Object.FindObjectsOfType<Button>().First(x => x.interactable && x.GetComponentInChildren<Text>().text == label);
-        b.onClick.Invoke();
-        Play.Do("wait 0.02");
-    }
-
     /// <summary>The stick pushed one way for a frame, then let go, times over.</summary>
     static string[] Push(string axis, int value, int times = 1) =>
         Enumerable.Repeat(new[] { $"axis {axis} {value}", "wait 0.02", $"axis {axis} 0", "wait 0.02" }, times).SelectMany(c => c).ToArray();
@@ -116,8 +108,8 @@ public class MenuTests
         Assert.Equal("PLAY 'FOLLOW' ON 'CITY'", Play.Text("PlaySong Text"));
         Assert.Equal("Multiplier: 1.50", Play.Text("Multiplier"));
 
-        Choose("two");
-        Choose("Desert");
+        Play.Do("click two");
+        Play.Do("click Desert");
         Play.Do("click Dodge", "click Hard");
         Assert.Equal("two", Play.Text("SongName"));
         Assert.Equal("PLAY 'DODGE' ON 'DESERT'", Play.Text("PlaySong Text"));
@@ -135,10 +127,10 @@ public class MenuTests
         Assert.Null(Play.Find("Maps"));
         Assert.Equal(new[] { false, false, true }, UnityEngine.Object.FindObjectsOfType<BossButton>().Select(b => b.locked.activeSelf));
         Assert.Equal("UNLOCKED AT RANK 3", Play.Text("LockedText"));
-        Choose("UFO");
+        Play.Do("click UFO");
         Assert.Equal("FIGHT 'UFO' ON 'SPACE'", Play.Text("PlaySong Text"));
         Assert.False(Interactable("PlaySong"));
-        Choose("SHARK");
+        Play.Do("click SHARK");
         Assert.True(Interactable("PlaySong"));
         Play.NoErrors();
 
@@ -149,8 +141,8 @@ public class MenuTests
 
         Play.Restart(data);
         Play.Do("press Space", "click Play", "click BossFight");
-        Choose("three");
-        Choose("SHARK");
+        Play.Do("click three");
+        Play.Do("click SHARK");
         Play.Do("click PlaySong");
         Assert.Equal(5, Engine.activeScene);
         Assert.Equal(1f, InfoController.instance.song.length, 3);
@@ -160,6 +152,13 @@ public class MenuTests
         Assert.Equal(2, Engine.activeScene);
         Assert.Equal("one", InfoController.instance.song.name);
         Assert.InRange(InfoController.instance.song.length, 2.9f, 3.2f);
+
+        // A song that does not decode: the error is logged, the menu stays.
+        File.WriteAllBytes(Path.Combine(songs, "broken.ogg"), new byte[5000]);
+        Play.Restart(data);
+        Play.Do("press Space", "click Play", "click broken", "click PlaySong", "wait 0.1");
+        Assert.Equal(1, Engine.activeScene);
+        Assert.Single(Engine.exceptions);
     }
 
     [Fact]
