@@ -170,12 +170,7 @@ namespace Example
             shark.beatTillEnemySpawn = new Range(2, 5);
 
             var spawner = Build.Add<EnemyGenerator>("Enemy Spawner");
-            var enemy = Build.Prefab("Enemy");
-            enemy.tag = "LockOnable";
-            enemy.layer = Build.Enemy;
-            enemy.AddComponent<BoxCollider>().isTrigger = true;
-            enemy.AddComponent<Enemy>().ani = enemy.AddComponent<Animator>();
-            spawner.enemy = enemy;
+            spawner.enemy = EnemyPrefab();
             shark.enemySpawner = spawner;
             return shark;
         });

@@ -115,14 +115,14 @@ namespace Example
             p.customInactive = Build.Image("CustomInactive", t);
 
             p.mapContentViewer = Build.ScrollList("Maps", t, false);
-            p.mapButton = MapButtonPrefab();
+            p.mapButton = PictureButtonPrefab(false);
             p.maps = new[]
             {
                 new MapPack { name = "City", sceneNumber = MapCity, image = Build.Art("city") },
                 new MapPack { name = "Desert", sceneNumber = MapDesert, image = Build.Art("desert") },
             };
             p.bossContentViewer = Build.ScrollList("Bosses", t, false);
-            p.bossButton = BossButtonPrefab();
+            p.bossButton = PictureButtonPrefab(true);
             p.bosses = new[]
             {
                 new BossPack { name = "ROBOT", mapName = "Factory", level = Robot, neededRank = 1, image = Build.Art("robot") },
@@ -196,31 +196,31 @@ namespace Example
             return root;
         }
 
-        /// <summary>Helper root, a frame, then the button with its picture and name.</summary>
-        static GameObject MapButtonPrefab()
+        /// <summary>Helper root, a frame, then the button with its picture and name: a map's, or a
+        /// boss's with a lock badge that tells the rank it opens at.</summary>
+        static GameObject PictureButtonPrefab(bool boss)
         {
-            var root = Build.Prefab("Map", true);
-            var b = Build.Button("MapButton", Build.Image("MapFrame", root.transform).transform, "");
-            var m = b.gameObject.AddComponent<MapButton>();
-            m.name = b.GetComponentInChildren<Text>();
-            m.image = b.GetComponent<Image>();
-            b.onClick.AddListener(m.Click);
-            root.AddComponent<MapButtonHelper>().button = m;
-            return root;
-        }
-
-        /// <summary>As the map button, with a lock badge that tells the rank it opens at.</summary>
-        static GameObject BossButtonPrefab()
-        {
-            var root = Build.Prefab("Boss", true);
-            var b = Build.Button("BossButton", Build.Image("BossFrame", root.transform).transform, "");
-            var m = b.gameObject.AddComponent<BossButton>();
-            m.name = b.GetComponentInChildren<Text>();
-            m.image = b.GetComponent<Image>();
-            m.locked = Build.Image("Locked", b.transform).gameObject;
-            m.tillrank = Build.Text("LockedText", m.locked.transform, "");
-            b.onClick.AddListener(m.Click);
-            root.AddComponent<BossButtonHelper>().button = m;
+            string kind = boss ? "Boss" : "Map";
+            var root = Build.Prefab(kind, true);
+            var b = Build.Button(kind + "Button", Build.Image(kind + "Frame", root.transform).transform, "");
+            Text name = b.GetComponentInChildren<Text>();
+            Image image = b.GetComponent<Image>();
+            if (boss)
+            {
+                var m = b.gameObject.AddComponent<BossButton>();
+                (m.name, m.image) = (name, image);
+                m.locked = Build.Image("Locked", b.transform).gameObject;
+                m.tillrank = Build.Text("LockedText", m.locked.transform, "");
+                b.onClick.AddListener(m.Click);
+                root.AddComponent<BossButtonHelper>().button = m;
+            }
+            else
+            {
+                var m = b.gameObject.AddComponent<MapButton>();
+                (m.name, m.image) = (name, image);
+                b.onClick.AddListener(m.Click);
+                root.AddComponent<MapButtonHelper>().button = m;
+            }
             return root;
         }
 

@@ -1,5 +1,5 @@
 // The parts every play scene shares: the ground, the player with its gun and lock-on canvas, the
-// camera that follows it, the hearts and the spectrum bars.
+// camera that follows it, the hearts, the spectrum bars and the enemy.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -35,6 +35,19 @@ namespace Example
             Build.Column(resumeButton, endButton);
             Build.ControllerInput(menu, resumeButton, resumeButton, endButton);
             return paused;
+        }
+
+        /// <summary>The enemy the spawners copy: a lock-on target that shots destroy.</summary>
+        static GameObject EnemyPrefab()
+        {
+            var enemy = Build.Prefab("Enemy");
+            enemy.tag = "LockOnable";
+            enemy.layer = Build.Enemy;
+            var box = enemy.AddComponent<BoxCollider>();
+            box.size = Vector3.one * 2f;
+            box.isTrigger = true;
+            enemy.AddComponent<Enemy>().ani = enemy.AddComponent<Animator>();
+            return enemy;
         }
 
         /// <summary>A long floor from behind the start to far ahead.</summary>

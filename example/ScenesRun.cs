@@ -99,15 +99,8 @@ namespace Example
             level.hurt = parts.hurt;
 
             // Enemies keep ahead of the player at about the gun's height, within the path.
-            var enemy = Build.Prefab("Enemy");
-            enemy.tag = "LockOnable";
-            enemy.layer = Build.Enemy;
-            var box = enemy.AddComponent<BoxCollider>();
-            box.size = Vector3.one * 2f;
-            box.isTrigger = true;
-            enemy.AddComponent<Enemy>().ani = enemy.AddComponent<Animator>();
             var enemies = Build.Add<EnemyGenerator>("Enemy Generator");
-            enemies.enemy = enemy;
+            enemies.enemy = EnemyPrefab();
             enemies.height = 1.6f;
             enemies.spawnRadius = 2.5f;
         }

@@ -42,19 +42,7 @@ public class DirectoryList : MonoBehaviour
             entries.Add(o);
         }
 
-        for (int i = 0; i < entries.Count; i++)
-        {
-            ControllerCursorMove move = entries[i].GetComponent<ControllerCursorMove>();
-            move.up = i > 0 ? entries[i - 1].GetComponent<RectTransform>() : aboveList.GetComponent<RectTransform>();
-            move.down = i < entries.Count - 1 ? entries[i + 1].GetComponent<RectTransform>() : belowList.GetComponent<RectTransform>();
-            move.left = leftList.GetComponent<RectTransform>();
-            move.right = rightList.GetComponent<RectTransform>();
-        }
-        if (entries.Count > 0)
-        {
-            aboveList.down = entries[0].GetComponent<RectTransform>();
-            belowList.up = entries[entries.Count - 1].GetComponent<RectTransform>();
-        }
+        ControllerCursorMove.LinkList(entries, aboveList, belowList, leftList, rightList);
     }
 
     public void Remove(string dir)

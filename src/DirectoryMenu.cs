@@ -74,16 +74,7 @@ public class DirectoryMenu : MonoBehaviour
 
         // The folders are linked top to bottom, between the controls above and below the list;
         // sideways they lead to the first quick-access place.
-        for (int i = 0; i < folders.Count; i++)
-        {
-            ControllerCursorMove move = folders[i].GetComponent<ControllerCursorMove>();
-            move.up = i > 0 ? folders[i - 1].GetComponent<RectTransform>() : aboveList.GetComponent<RectTransform>();
-            move.down = i < folders.Count - 1 ? folders[i + 1].GetComponent<RectTransform>() : belowList.GetComponent<RectTransform>();
-            move.left = quickAccess[0].GetComponent<RectTransform>();
-            move.right = quickAccess[0].GetComponent<RectTransform>();
-        }
-        aboveList.down = folders.Count > 0 ? folders[0].GetComponent<RectTransform>() : belowList.GetComponent<RectTransform>();
-        belowList.up = folders.Count > 0 ? folders[folders.Count - 1].GetComponent<RectTransform>() : aboveList.GetComponent<RectTransform>();
+        ControllerCursorMove.LinkList(folders, aboveList, belowList, quickAccess[0], quickAccess[0]);
     }
 
     //Call in onClick of the up button

@@ -1,4 +1,3 @@
-using NAudio.Dsp;
 using UnityEngine;
 
 /// <summary>
@@ -17,10 +16,7 @@ public class VisModifierValueReader : MonoBehaviour
         public float maxControllerValue = 1f;
         public float value;
 
-        private const int fftExponent = 10;
-        private const int fftSize = 1 << fftExponent;
-        private Complex[] fft = new Complex[fftSize];
-        private float[] samples;
+        private float[] spectrum = new float[512];
     #endregion
 
     #region Main Functions
@@ -39,52 +35,28 @@ public class VisModifierValueReader : MonoBehaviour
                 value = 0f;
                 return;
             }
-            value = Mathf.Clamp(BandLevel(source.clip) * sensitivity * maxControllerValue, 0f, maxControllerValue);
+            value = Mathf.Clamp(BandLevel() * sensitivity * maxControllerValue, 0f, maxControllerValue);
         }
     #endregion
 
     #region Helper Functions
         /// <summary>
-        /// The amplitude of the band in the last fftSize sample frames before the play position: a
-        /// full-scale sine in the band gives about 1. The forward FFT divides by its size and the
-        /// Hann window keeps 3/8 of a sine's power, so a sine of amplitude A leaves A * A * 3/32
-        /// over the positive bins.
+        /// The amplitude of the band in the source's spectrum: a full-scale sine in the band gives
+        /// about 1. The Hann window keeps 3/8 of a sine's power, so a sine of amplitude A leaves
+        /// A * A * 3/32 over the bins.
         /// </summary>
-        float BandLevel(AudioClip clip)
+        float BandLevel()
         {
-            int channels = Mathf.Max(1, clip.channels);
-            if(samples == null || samples.Length != fftSize * channels)
-            {
-                samples = new float[fftSize * channels];
-            }
-            int end = Mathf.Min((int)(source.time * clip.frequency), clip.samples);
-            int start = Mathf.Max(0, end - fftSize);
-            clip.GetData(samples, start);
-
-            for(int i = 0; i < fftSize; i++)
-            {
-                float sum = 0f;
-                if(start + i < end)
-                {
-                    for(int c = 0; c < channels; c++)
-                    {
-                        sum += samples[i * channels + c];
-                    }
-                }
-                float window = 0.5f - 0.5f * Mathf.Cos(2f * Mathf.PI * i / (fftSize - 1));
-                fft[i].X = sum / channels * window;
-                fft[i].Y = 0f;
-            }
-            FastFourierTransform.FFT(true, fftExponent, fft);
+            source.GetSpectrumData(spectrum, 0, FFTWindow.Hanning);
 
             // The bins nearest the band's ends and those between; the DC bin is left out.
-            float binHz = (float)clip.frequency / fftSize;
-            int from = Mathf.Clamp(Mathf.RoundToInt(minFrequency / binHz), 1, fftSize / 2 - 1);
-            int to = Mathf.Clamp(Mathf.RoundToInt(maxFrequency / binHz), from, fftSize / 2 - 1);
+            float binHz = source.clip.frequency / 2f / spectrum.Length;
+            int from = Mathf.Clamp(Mathf.RoundToInt(minFrequency / binHz), 1, spectrum.Length - 1);
+            int to = Mathf.Clamp(Mathf.RoundToInt(maxFrequency / binHz), from, spectrum.Length - 1);
             float power = 0f;
             for(int k = from; k <= to; k++)
             {
-                power += fft[k].X * fft[k].X + fft[k].Y * fft[k].Y;
+                power += spectrum[k] * spectrum[k];
             }
             return Mathf.Sqrt(power * 32f / 3f);
         }

@@ -1,8 +1,7 @@
 // Stand-in for the third-party AudioProcessor script (beat detection): each frame it reads the
-// samples its AudioSource is playing, runs an FFT (NAudio.Dsp), hands its callbacks a short spectrum
-// of band levels and reports a beat when the bass energy jumps over its recent average.
+// spectrum of what its AudioSource plays (AudioSource.GetSpectrumData), hands its callbacks a short
+// spectrum of band levels and reports a beat when the bass energy jumps over its recent average.
 using System.Collections.Generic;
-using NAudio.Dsp;
 using UnityEngine;
 
 [RequireComponent(typeof(AudioSource))]
@@ -14,8 +13,7 @@ public class AudioProcessor : MonoBehaviour
         void onSpectrum(float[] spectrum);
     }
 
-    const int fftExponent = 10;
-    const int fftSize = 1 << fftExponent;   // 1024 samples, about 23 ms at 44.1 kHz
+    const int fftSize = 1024;               // samples, about 23 ms at 44.1 kHz
     const int bandCount = 12;
     const float lowestBandHz = 30f;
     const float highestBandHz = 16000f;
@@ -27,10 +25,8 @@ public class AudioProcessor : MonoBehaviour
 
     readonly List<AudioCallbacks> callbacks = new List<AudioCallbacks>();
     readonly float[] history = new float[historyLength];
-    readonly Complex[] fft = new Complex[fftSize];
+    readonly float[] bins = new float[fftSize / 2];
     readonly float[] spectrum = new float[bandCount];
-    readonly float[] mono = new float[fftSize];
-    float[] samples;
     int historyCount;
     int historyIndex;
     float sinceBeat = minBeatGap;
@@ -68,8 +64,7 @@ public class AudioProcessor : MonoBehaviour
         sinceBeat += Time.deltaTime;
 
         AudioClip clip = source.clip;
-        ReadWindow(clip);
-        FastFourierTransform.FFT(true, fftExponent, fft);
+        source.GetSpectrumData(bins, 0, FFTWindow.Hanning);
 
         float binHz = (float)clip.frequency / fftSize;
         float top = Mathf.Min(highestBandHz, clip.frequency * 0.5f);
@@ -116,44 +111,15 @@ public class AudioProcessor : MonoBehaviour
         }
     }
 
-    /// <summary>Fills the FFT buffer with the Hann-windowed mono samples of the fftSize sample frames
-    /// that end at the source's play position.</summary>
-    void ReadWindow(AudioClip clip)
-    {
-        int channels = Mathf.Max(1, clip.channels);
-        if (samples == null || samples.Length != fftSize * channels)
-        {
-            samples = new float[fftSize * channels];
-        }
-        int end = Mathf.Min((int)(source.time * clip.frequency), clip.samples);
-        int start = Mathf.Max(0, end - fftSize);
-        clip.GetData(samples, start);
-        for (int i = 0; i < fftSize; i++)
-        {
-            float sum = 0f;
-            for (int c = 0; c < channels; c++)
-            {
-                sum += samples[i * channels + c];
-            }
-            mono[i] = start + i < end ? sum / channels : 0f;
-        }
-        for (int i = 0; i < fftSize; i++)
-        {
-            float window = 0.5f - 0.5f * Mathf.Cos(2f * Mathf.PI * i / (fftSize - 1));
-            fft[i].X = mono[i] * window;
-            fft[i].Y = 0f;
-        }
-    }
-
     /// <summary>The amplitude of the sound in bins [from, to): a full-scale sine gives about 1.
-    /// The forward FFT divides by its size, and the Hann window keeps 3/8 of a sine's power, so a
-    /// sine of amplitude A leaves A * A * 3/32 over the positive bins.</summary>
+    /// The Hann window keeps 3/8 of a sine's power, so a sine of amplitude A leaves A * A * 3/32
+    /// over the bins.</summary>
     float Level(int from, int to)
     {
         float power = 0f;
-        for (int k = from; k < to && k < fftSize / 2; k++)
+        for (int k = from; k < to && k < bins.Length; k++)
         {
-            power += fft[k].X * fft[k].X + fft[k].Y * fft[k].Y;
+            power += bins[k] * bins[k];
         }
         return Mathf.Sqrt(power * 32f / 3f);
     }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's audio: clips hold their samples, a source plays by advancing its
-// time with the frames (no sound device), and a mixer keeps the values it is set to.
+// time with the frames (no sound device) and hands over the spectrum of what it plays (an FFT with
+// NAudio.Dsp), and a mixer keeps the values it is set to.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Audio;
@@ -36,6 +37,8 @@ namespace UnityEngine
         }
     }
 
+    public enum FFTWindow { Hanning }
+
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
@@ -60,6 +63,24 @@ namespace UnityEngine
         public void Pause() { if (playing) paused = true; }
         public void UnPause() => paused = false;
         public void PlayOneShot(AudioClip c, float volumeScale) => oneShots.Add((c, volumeScale));
+
+        /// <summary>The magnitude spectrum of what the source plays: the forward FFT (divided by its
+        /// size) of the Hann-windowed 2 * samples.Length sample frames of the channel that end at the
+        /// play time. Bin k is k * frequency / (2 * samples.Length) Hz; nothing playing is silence.</summary>
+        public void GetSpectrumData(float[] samples, int channel, FFTWindow window)
+        {
+            Array.Clear(samples);
+            if (!isPlaying) return;
+            int size = samples.Length * 2, channels = Math.Max(1, clip.channels);
+            int end = Math.Min((int)(t * clip.frequency), clip.samples), start = Math.Max(0, end - size);
+            var frames = new float[size * channels];
+            clip.GetData(frames, start);
+            var fft = new NAudio.Dsp.Complex[size];
+            for (int i = 0; i < size && start + i < end; i++)
+                fft[i].X = frames[i * channels + channel] * (0.5f - 0.5f * (float)Math.Cos(2 * Math.PI * i / (size - 1)));
+            NAudio.Dsp.FastFourierTransform.FFT(true, (int)Math.Log2(size), fft);
+            for (int k = 0; k < samples.Length; k++) samples[k] = (float)Math.Sqrt(fft[k].X * fft[k].X + fft[k].Y * fft[k].Y);
+        }
 
         internal void Advance(float dt)
         {
