@@ -21,8 +21,7 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Vector3 point, normal;
-        public float distance;
+        public Vector3 point;
         public Collider collider;
         public Transform transform => collider?.transform;
     }
@@ -165,7 +164,7 @@ namespace UnityEngine
                 Vector3 n = Vector3.zero;
                 n[enterAxis] = dir[enterAxis] > 0 ? -1 : 1;
                 Vector3 centre = origin + dir * tmin;
-                hit = new RaycastHit { collider = c, distance = tmin, normal = n, point = centre - n * radius };
+                hit = new RaycastHit { collider = c, point = centre - n * radius };
             }
             return hit.collider is not null;
         }
