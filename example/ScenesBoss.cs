@@ -181,9 +181,8 @@ namespace Example
             ufo.ground = Build.Mask(Build.Ground);
             var body = Build.Obj("UFO Body", ufo.transform, new Vector3(0, 3, 20)).transform;
             ufo.UFOBody = body;
-            // It comes back in at its home depth: from further out, the Lerp home would never land
-            // exactly on it at 60 frames a second, and the charge would not end.
-            ufo.returnLocalZ = 20;
+            // After a charge it comes back in from further out than its home depth.
+            ufo.returnLocalZ = 40;
             ufo.heightFlux = Build.Obj("Height Flux", body).transform;
             ufo.spinner = Build.Obj("Spinner", ufo.heightFlux).transform;
             Hurter("UFO Hull", ufo.heightFlux, Vector3.zero, new Vector3(5, 1.5f, 5), ufo);

@@ -58,7 +58,7 @@ public class Boss : MonoBehaviour
         public virtual void Update()
         {
             // The bar's x scale is the fraction of health left, so 40 of 100 gives 0.4.
-            healthBar.transform.localScale = new Vector3(health/maxHealth, 1 , 1);
+            healthBar.transform.localScale = new Vector3(Mathf.Max(health, 0f)/maxHealth, 1 , 1);
         }
 
         public virtual void Attack()

@@ -592,7 +592,7 @@ public class LevelGenerator : MonoBehaviour, AudioProcessor.AudioCallbacks {
                     sideTimer = 0f;
                 }
             } else {
-                if(val <= -0.75f) {
+                if(val * dir <= -0.75f) {
                     sideTimer += Time.deltaTime;
                     if(!change) change = true;
                 } else {
@@ -654,7 +654,7 @@ public class LevelGenerator : MonoBehaviour, AudioProcessor.AudioCallbacks {
     }
 
     private void CheckPath() {
-        for(int i = 0; i < linePositions.Count; i++) {
+        for(int i = linePositions.Count - 1; i >= 0; i--) {
             if(linePositions[i].z < playerPos.position.z) {
                 linePositions.RemoveAt(i);
             }

@@ -130,13 +130,13 @@ public class MenuControllerInput : MonoBehaviour
             int count = cursorTo.GetComponent<Dropdown>().options.Count;
             if (Input.GetAxisRaw("ControllerVertical") >= 1 && move)
             {
-                cursorTo.GetComponent<Dropdown>().value = cursorTo.GetComponent<Dropdown>().value > 0 ? cursorTo.GetComponent<Dropdown>().value - 1 : count - 1;
+                cursorTo.GetComponent<Dropdown>().SetValueWithoutNotify(cursorTo.GetComponent<Dropdown>().value > 0 ? cursorTo.GetComponent<Dropdown>().value - 1 : count - 1);
                 cursorTo.GetComponent<Dropdown>().onValueChanged.Invoke(cursorTo.GetComponent<Dropdown>().value);
                 move = false;
             }
             else if (Input.GetAxisRaw("ControllerVertical") <= -1 && move)
             {
-                cursorTo.GetComponent<Dropdown>().value = cursorTo.GetComponent<Dropdown>().value < count - 1 ? cursorTo.GetComponent<Dropdown>().value + 1 : 0;
+                cursorTo.GetComponent<Dropdown>().SetValueWithoutNotify(cursorTo.GetComponent<Dropdown>().value < count - 1 ? cursorTo.GetComponent<Dropdown>().value + 1 : 0);
                 cursorTo.GetComponent<Dropdown>().onValueChanged.Invoke(cursorTo.GetComponent<Dropdown>().value);
                 move = false;
             }
@@ -216,8 +216,9 @@ public class MenuControllerInput : MonoBehaviour
             return null;
         }
         // Reading .gameObject on an unassigned serialized reference throws
-        // UnassignedReferenceException, and on a destroyed one MissingReferenceException. Both
-        // mean no move, and they also skip the scrolling and relinking below.
+        // UnassignedReferenceException (NullReferenceException in a built player, where it is a
+        // true null), and on a destroyed one MissingReferenceException. All mean no move, and
+        // they also skip the scrolling and relinking below.
         try
         {
             try
@@ -240,6 +241,7 @@ public class MenuControllerInput : MonoBehaviour
                 }
             }
             catch (UnassignedReferenceException) { return null; }
+            catch (System.NullReferenceException) { return null; }
         }
         catch (MissingReferenceException) { return null; }
 
@@ -261,7 +263,7 @@ public class MenuControllerInput : MonoBehaviour
                 }
                 else if (scroll.horizontalScrollbar != null)
                 {
-                    scroll.horizontalScrollbar.value += dir == Vector2.right ? change : -change;
+                    scroll.horizontalScrollbar.value += dir == Vector2.down ? change : -change;
                     scroll.horizontalScrollbar.onValueChanged.Invoke(scroll.horizontalScrollbar.value);
                 }
             }
@@ -310,7 +312,7 @@ public class MenuControllerInput : MonoBehaviour
                 }
                 else if (scroll.horizontalScrollbar != null)
                 {
-                    scroll.horizontalScrollbar.value += dir == Vector2.right ? change : -change;
+                    scroll.horizontalScrollbar.value += dir == Vector2.down ? change : -change;
                     scroll.horizontalScrollbar.onValueChanged.Invoke(scroll.horizontalScrollbar.value);
                 }
             }
@@ -352,7 +354,7 @@ public class MenuControllerInput : MonoBehaviour
             {
                 if (scroll.verticalScrollbar != null)
                 {
-                    scroll.verticalScrollbar.value += dir == Vector2.up ? change : -change;
+                    scroll.verticalScrollbar.value += dir == Vector2.left ? change : -change;
                     scroll.verticalScrollbar.onValueChanged.Invoke(scroll.verticalScrollbar.value);
                 }
                 else if (scroll.horizontalScrollbar != null)

@@ -253,7 +253,7 @@ public class PlayerMovement : MonoBehaviour
             // position is raised first because the controller's height grows from 1 back to 2.
             if(!KeyController.instance.sliding && sliding && !Physics.Raycast(transform.position, transform.up, 2f, collisions.collisionLayer))
             {
-                transform.position += Vector3.up * (controller.height / 4);
+                transform.position += Vector3.up * (controller.height / 2);
                 controller.height = 2f;
                 sliding = false;
             }

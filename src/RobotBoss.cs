@@ -324,6 +324,7 @@ public class RobotBoss : Boss
                 aimVisual2.follow = true;
                 beatsTillShoot = lockingTime;
                 shot = false;
+                shootRocketsToo = false;
 
                 float rn3 = Random.Range(0f, 1f);
                 // Dividing by 0.75^affect raises the odds as health drops. 0.25 at affect 2

@@ -276,11 +276,12 @@ public class Tutorial : MonoBehaviour, AudioProcessor.AudioCallbacks
                         noTargetLeft = false;
                     }
                 }
-                else if (tutorialState == 8 || tutorialState == 9)
+                else if ((tutorialState == 8 || tutorialState == 9) && dodged < obstacleTestOne.Length)
                 {
                     // Each pass records the spawn z. Moving beyond it counts as a dodge and moves
                     // on to the next obstacle in the array. Stopping or moving backwards removes
-                    // the obstacle so the same one respawns on the next frame.
+                    // the obstacle so the same one respawns on the next frame. Once all are dodged,
+                    // nothing more spawns.
                     if (obstacleTest == null)
                     {
                         passThis = obstacleSpawn.position;

@@ -145,7 +145,7 @@ public class UFOBoss : Boss {
                         UFOBody.localPosition -= Vector3.forward * chargeSpeed * Time.deltaTime;
                         if (UFOBody.position.z < BossFight.instance.player.transform.position.z - 15f) {
                             // Past the player, it reappears at returnLocalZ at home height and
-                            // flies back in.
+                            // flies back in, snapping home once within 0.1.
                             UFOBody.localPosition = new Vector3(startPos.x, startPos.y, returnLocalZ);
                             returning = true;
                         }
@@ -154,7 +154,7 @@ public class UFOBoss : Boss {
                 else {
                     UFOBody.localPosition = new Vector3(startPos.x, startPos.y,
                         Mathf.Lerp(UFOBody.localPosition.z, startPos.z, time() * chargeSpeed));
-                    if(UFOBody.localPosition.z <= startPos.z) {
+                    if(UFOBody.localPosition.z <= startPos.z + 0.1f) {
                         UFOBody.localPosition = startPos;
                         charging = false;
                         // Can chain another charge, set up the same way as ChangeAttack case 1.
@@ -274,6 +274,7 @@ public class UFOBoss : Boss {
                     aimVisual.follow = true;
                     beatsTillShoot = lockingTime;
                     shot = false;
+                    shootLazersToo = false;
                     var rnd2 = Random.Range(0f, 1f);
                     // lazersChance sets the odds of side lasers firing during the aim.
                     if(rnd2 < lazersChance) {

@@ -72,6 +72,8 @@ public class BossTests
         Until(() => seen.IsSupersetOf(attacks.Split(' ')), 100, () => seen.UnionWith(Attacks()));
         Assert.Superset(seen, attacks.Split(' ').ToHashSet());
         Assert.True(Boss.lives < 99);
+        // The last attack ends too: the UFO comes home from its charge.
+        if (Boss is UFOBoss ufo) { Until(() => !ufo.attacking, 20); Assert.False(ufo.attacking); }
 
         Boss.health = 1;
         Play.Do("hold Mouse0");
@@ -92,6 +94,29 @@ public class BossTests
         Assert.True(InfoController.instance.leaderboard.rank > 3);
         Play.Do("press Back");
         Assert.Equal(1, Engine.activeScene);
+        Play.NoErrors();
+    }
+
+    [Theory]
+    [InlineData("ROBOT", 22)]
+    [InlineData("UFO", 15)]
+    public void EachLaserAttackRollsItsOwnSideWeapons(string boss, int seed)
+    {
+        Fight(boss, "Hard", seed);
+        Boss.lives = 99;
+        // Rockets (robot) or side lasers (UFO) as each laser attack starts.
+        (bool laser, bool extra) Now() => Boss is RobotBoss r ? (r.attacking && r.attack == RobotBoss.RobotAttack.lazerShot, r.shootRocketsToo)
+            : Boss is UFOBoss u ? (u.attacking && u.attack == UFOBoss.UFOAttack.laserShot, u.shootLazersToo) : default;
+        var rolls = new List<bool>();
+        bool was = false;
+        Play.Do("hold Mouse0");
+        Until(() => rolls.SkipWhile(x => !x).Contains(false), 40, () =>
+        {
+            if (Now().laser && !was) rolls.Add(Now().extra);
+            was = Now().laser;
+        });
+        // One laser attack with them, a later one without.
+        Assert.Contains(false, rolls.SkipWhile(x => !x));
         Play.NoErrors();
     }
 
@@ -165,6 +190,9 @@ public class BossTests
         Step(() => { MoveTo(0); Input.Hold("Mouse0"); });
         Step(() => { MoveTo(0); Input.Hold("Mouse1"); });
         for (int i = 0; i < 2; i++)
+        {
+            // The second time a single obstacle, passed before the step's first five seconds are up.
+            if (i == 1) tut.obstacleTestOne = tut.obstacleTestOne.Take(1).ToArray();
             Step(() =>
             {
                 var ob = Play.Find<Obstacle>();
@@ -172,6 +200,7 @@ public class BossTests
                 if (ob && ob.lineHeight < 1 && d < 5) Input.Hold("LeftShift"); else Input.Release("LeftShift");
                 if (ob && ob.lineHeight > 1 && d < 5.5f && d > 3.5f) Input.Hold("Space"); else Input.Release("Space");
             });
+        }
         Step(() =>
         {
             var enemy = Object.FindObjectsOfType<Animator>().FirstOrDefault(a => a.CompareTag("LockOnable"));

@@ -203,6 +203,10 @@ public class MenuTests
         File.Copy(Path.Combine(Data, "kick.ogg"), Path.Combine(data, "Songs", "two.ogg"));
         Play.Do("press Space", "controller on", "wait 0.02");
         Assert.Equal("Play", Cursor());
+        // A link the scene never set: no move, and no error.
+        Play.Find("Play").GetComponent<ControllerCursorMove>().left = null;
+        Play.Do(Push("ControllerHorizontal", -1));
+        Assert.Equal("Play", Cursor());
         Play.Do(Push("ControllerVertical", -1));
         Play.Do("press Submit");
         Assert.Equal("Resolution", Cursor());

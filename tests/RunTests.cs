@@ -1,6 +1,7 @@
 // The run scenes (2 City, 3 Desert): follow, dodge and fight runs, practice, a song with too few
 // beats, and the rules of the multiplier and the score screen.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Steamworks;
@@ -240,10 +241,17 @@ public class RunTests
         Play.Do("wait 0.2");
         Assert.Equal(Example.Scenes.BadSong, Engine.activeScene);
 
-        // A steady beat plays on; its spectrum raises the bars beside the path and the tone
-        // moves the line.
-        Run(InfoController.GameMode.follow, 12);
-        Steer(11);
+        // A steady beat plays on; its spectrum raises the bars beside the path and the tone,
+        // swelling and fading, moves the line to one side, to the other and back.
+        Run(InfoController.GameMode.follow, 14, t => Play.Kick(t) + (float)(0.3 * Math.Sin(2 * Math.PI * 1000 * t) * (0.5 + 0.5 * Math.Sin(3 * t))));
+        var sides = new List<int>();
+        for (int i = 0; i < 13 * 4; i++)
+        {
+            Steer(0.25f);
+            int side = Math.Abs(Level.playerPos.position.x) > 1 ? Math.Sign(Level.playerPos.position.x) : 0;
+            if (side != 0 && side != sides.LastOrDefault()) sides.Add(side);
+        }
+        Assert.Equal(new[] { 1, -1, 1 }, sides.Take(3));
         Assert.Equal(Example.Scenes.MapCity, Engine.activeScene);
         Transform bars = Play.Find("Spectrum").transform;
         Assert.Equal(24, bars.childCount);

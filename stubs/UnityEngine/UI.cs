@@ -110,6 +110,7 @@ namespace UnityEngine.UI
                 onValueChanged.Invoke(n);
             }
         }
+        public void SetValueWithoutNotify(int value) { v = Mathf.Clamp(value, 0, Math.Max(0, options.Count - 1)); RefreshShownValue(); }
         public void ClearOptions() { options.Clear(); v = 0; RefreshShownValue(); }
         public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
         public void AddOptions(List<string> list) { foreach (string s in list) options.Add(new OptionData(s)); RefreshShownValue(); }
